@@ -11,6 +11,14 @@ public interface IDataQuery<TEntity, TEntityId>
     IQueryable<TEntity> Where(Expression<Func<TEntity, bool>> predicate);
     int Count();
     bool Exists(Expression<Func<TEntity, bool>> predicate);
+    void Add(TEntity t);
+    void AddRange(IEnumerable<TEntity> ts);
+    void Update(TEntity t);
+    void UpdateRange(IEnumerable<TEntity> ts);
+    void Remove(TEntity t);
+    void RemoveRange(IEnumerable<TEntity> ts);
+    TEntity? SingleOrDefault(Expression<Func<TEntity, bool>> predicate);
+    TEntity? FirstOrDefault(Expression<Func<TEntity, bool>> predicate);
     Task AddAsync(TEntity t, CancellationToken cancellationToken = default);
     Task AddRangeAsync(IEnumerable<TEntity> ts, CancellationToken cancellationToken = default);
     Task UpdateAsync(TEntity t, CancellationToken cancellationToken = default);

@@ -50,6 +50,16 @@ public abstract partial class RRepository<TEntity, TEntityId> : IRRepository<TEn
                         .GetSkipped(offset, limit);
         }
 
+        public virtual IEnumerable<TEntity> Get<TQuery>(TQuery query) where TQuery : BaseQuery<TEntity, TEntityId>
+        {
+                IQueryable<TEntity> queryable = DataAccessor.GetDataQuery<TEntity, TEntityId>().AsQueryable();
+                queryable = query.GetFiltered(queryable);
+                queryable = query.GetSorted(queryable);
+
+                return queryable
+                        .GetSkipped(query.Offset, query.Limit);
+        }
+
         public virtual V GetFields<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, bool>> predicate)
         {
                 return DataAccessor

@@ -78,7 +78,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
         public virtual IEnumerable<T> Get(Q query)
         {
             IQueryable<T> q = DataAccessor.GetDataQuery<T, U>().AsQueryable();
-            q = query.Filter(q);
+            q = query.GetFiltered(q);
             q = GetSorted(q, query);
 
             return q.GetSkipped(query.Offset, query.Limit);
@@ -86,43 +86,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
 
         protected virtual IQueryable<T> GetSorted(IQueryable<T> queryable, Q query)
         {
-            Dictionary<string, System.Reflection.PropertyInfo> mappedProps =
-                typeof(T).GetProperties().ToDictionary(x => x.Name.ToLower());
-            IOrderedQueryable<T> orderedQueryable = null;
-
-            if (string.IsNullOrWhiteSpace(query.Sort))
-            {
-                return queryable.OrderBy(x => x.CreatedAt);
-            }
-
-            string[] sortItems = query.Sort.Split(',');
-            for (int i = 0; i < sortItems.Length; i++)
-            {
-                bool desc = sortItems[i].StartsWith("-");
-                string prop = sortItems[i].Replace("-", "").ToLower();
-
-                System.Reflection.PropertyInfo mappedProp = mappedProps.GetValueOrDefault(prop);
-
-                if (mappedProp == null)
-                {
-                    continue;
-                }
-
-                if (desc)
-                {
-                    orderedQueryable = orderedQueryable == null
-                        ? queryable.OrderByDescending(x => mappedProp.GetValue(x))
-                        : orderedQueryable.ThenByDescending(x => mappedProp.GetValue(x));
-                }
-                else
-                {
-                    orderedQueryable = orderedQueryable == null
-                        ? queryable.OrderBy(x => mappedProp.GetValue(x))
-                        : orderedQueryable.ThenBy(x => mappedProp.GetValue(x));
-                }
-            }
-
-            return orderedQueryable ?? queryable;
+            return query.GetSorted(queryable);
         }
 
         public virtual T Find(U id)

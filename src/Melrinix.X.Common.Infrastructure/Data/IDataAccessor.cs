@@ -8,6 +8,8 @@ public interface IDataAccessor
     ()
         where T : class, IEntity<U>;
 
+    int SaveChanges();
+
     Task<int> SaveChangesAsync(CancellationToken cancellationToken = default);
 
     void ApplySchemaChanges();

@@ -1,0 +1,58 @@
+using Melrinix.X.Common.Core.Entities;
+
+namespace Melrinix.X.Common.Core.DTOs.Queries;
+
+public abstract class BaseQuery<T, U> where T : class, IEntity<U>
+{
+    public int Offset { get; set; }
+
+    public int Limit { get; set; } = 25;
+
+    public string Sort { get; set; }
+
+    public virtual IQueryable<T> GetFiltered(IQueryable<T> queryable)
+    {
+        return queryable;
+    }
+
+    public virtual IQueryable<T> GetSorted(IQueryable<T> queryable)
+    {
+        Dictionary<string, System.Reflection.PropertyInfo> mappedProps =
+            typeof(T).GetProperties().ToDictionary(x => x.Name.ToLower());
+        IOrderedQueryable<T> orderedQueryable = null;
+
+        if (string.IsNullOrWhiteSpace(Sort))
+        {
+            return queryable.OrderBy(x => x.CreatedAt);
+        }
+
+        string[] sortItems = Sort.Split(',');
+        for (int i = 0; i < sortItems.Length; i++)
+        {
+            bool desc = sortItems[i].StartsWith("-");
+            string prop = sortItems[i].Replace("-", "").ToLower();
+
+            System.Reflection.PropertyInfo mappedProp = mappedProps.GetValueOrDefault(prop);
+
+            if (mappedProp == null)
+            {
+                continue;
+            }
+
+            if (desc)
+            {
+                orderedQueryable = orderedQueryable == null
+                    ? queryable.OrderByDescending(x => mappedProp.GetValue(x))
+                    : orderedQueryable.ThenByDescending(x => mappedProp.GetValue(x));
+            }
+            else
+            {
+                orderedQueryable = orderedQueryable == null
+                    ? queryable.OrderBy(x => mappedProp.GetValue(x))
+                    : orderedQueryable.ThenBy(x => mappedProp.GetValue(x));
+            }
+        }
+
+        return orderedQueryable ?? queryable;
+    }
+}

@@ -1,0 +1,15 @@
+using Melrinix.X.Common.Core.Entities;
+
+namespace Melrinix.X.Common.Core.Repositories;
+
+public interface IRRepositoryOfDeletable<T, U> : IRRepository<T, U>
+    where T : class, IDeletableEntity<U>
+{
+    T FindEvenIfDeleted(U id);
+
+    IEnumerable<T> GetAll(int offset, int limit = 25);
+
+    Task<T> FindEvenIfDeletedAsync(U id);
+
+    Task<IEnumerable<T>> GetAllAsync(int offset, int limit = 25);
+}
