@@ -1,3 +1,4 @@
+using System.Linq.Expressions;
 using Melrinix.X.Common.Core.Entities;
 
 namespace Melrinix.X.Common.Core.DTOs.Queries;
@@ -39,17 +40,21 @@ public abstract class BaseQuery<T, U> where T : class, IEntity<U>
                 continue;
             }
 
+            ParameterExpression parameter = Expression.Parameter(typeof(T), "x");
+            Expression<Func<T, object>> key = Expression.Lambda<Func<T, object>>(
+                Expression.Convert(Expression.Property(parameter, mappedProp), typeof(object)), parameter);
+
             if (desc)
             {
                 orderedQueryable = orderedQueryable == null
-                    ? queryable.OrderByDescending(x => mappedProp.GetValue(x))
-                    : orderedQueryable.ThenByDescending(x => mappedProp.GetValue(x));
+                    ? queryable.OrderByDescending(key)
+                    : orderedQueryable.ThenByDescending(key);
             }
             else
             {
                 orderedQueryable = orderedQueryable == null
-                    ? queryable.OrderBy(x => mappedProp.GetValue(x))
-                    : orderedQueryable.ThenBy(x => mappedProp.GetValue(x));
+                    ? queryable.OrderBy(key)
+                    : orderedQueryable.ThenBy(key);
             }
         }
 
