@@ -329,7 +329,7 @@ public abstract partial class RRepository<TEntity, TEntityId> : IRRepository<TEn
 
                 return quaryable
                         .Select(selector)
-                        .AsEnumerable();
+                        .GetSkipped(query.Offset, query.Limit);
         }
 
         public virtual Task<IEnumerable<V>> GetFieldsAsync<V, TQuery>(Expression<Func<TEntity, V>> selector, TQuery query) where TQuery : BaseQuery<TEntity, TEntityId>

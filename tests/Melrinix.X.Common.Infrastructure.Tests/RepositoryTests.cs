@@ -106,7 +106,7 @@ public class RepositoryTests : IDisposable
         Assert.Equal("c,b", Names(items.Get(query)));
         Assert.Equal("c,b", Names(await items.GetAsync(query)));
         Assert.Equal(4, items.Count(query));
-        Assert.Equal("a,c,b,d", string.Join(",", items.GetFields(x => x.Name, query)));
+        Assert.Equal(["c", "b"], items.GetFields(x => x.Name, query));
         Assert.Equal("c,b", Names(new QueryItems(Accessor()).Get(query)));
     }
 
