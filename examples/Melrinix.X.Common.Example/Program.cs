@@ -36,7 +36,7 @@ Print("soft-deleted Hyperion", books.GetOrdered(x => x.Title, 0));
 
 books.Remove(books.Find(x => x.Title == "Foundation"));
 books.SaveChanges();
-Print("removed Foundation", books.GetOrdered(x => x.Title, 0));
+Print("removed Foundation, all rows", books.GetAll(0));
 
 static void Print(string step, IEnumerable<Book> read)
 {

@@ -127,7 +127,7 @@ public abstract partial class RRepository<TEntity, TEntityId> : IRRepository<TEn
         }
 
 
-        public IEnumerable<TEntity> GetFiltered(Expression<Func<TEntity, bool>> predicate, int offset, int limit = 25)
+        public virtual IEnumerable<TEntity> GetFiltered(Expression<Func<TEntity, bool>> predicate, int offset, int limit = 25)
         {
                 return DataAccessor
                         .GetDataQuery<TEntity, TEntityId>()

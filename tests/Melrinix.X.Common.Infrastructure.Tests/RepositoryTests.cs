@@ -73,7 +73,7 @@ public class RepositoryTests : IDisposable
         await queryItems.AddRangeAsync([NewItem("i", 2, 9)]);
         Assert.Equal(4, await queryItems.SaveChangesAsync());
 
-        Assert.Equal("a,b,c,d,e,f,g,h,i", Names(new Items(Accessor()).Get(0)));
+        Assert.Equal("i,h,g,f,e,d,c,b,a", Names(new Items(Accessor()).Get(0)));
     }
 
     [Fact]
@@ -111,17 +111,55 @@ public class RepositoryTests : IDisposable
     }
 
     [Fact]
-    public void DeletableReads_HideSoftDeletedItemsButFindEvenIfDeletedAndGetAllInclude()
+    public async Task DeletableReads_HideSoftDeletedItemsButFindEvenIfDeletedAndGetAllInclude()
     {
         Item[] seeded = Seed(NewItem("a", 1, 1), NewItem("b", 1, 2, isDeleted: true));
         DeletableItems items = new(Accessor());
+        ItemQuery query = new() { MinRank = 1 };
 
         Assert.Null(items.Find(seeded[1].Id));
+        Assert.Null(await items.FindAsync(seeded[1].Id));
+        Assert.Null(items.Find(x => x.Name == "b"));
+        Assert.Null(await items.FindAsync(x => x.Name == "b"));
+        Assert.Null(await items.FirstOrDefaultAsync(x => x.Name == "b"));
+        Assert.Null(items.GetFields(x => x.Name, x => x.Name == "b"));
         Assert.Equal("a", items.Find(seeded[0].Id).Name);
         Assert.Equal("b", items.FindEvenIfDeleted(seeded[1].Id).Name);
         Assert.Equal("a", Names(items.Get(0)));
+        Assert.Equal("a", Names(items.Get(query)));
         Assert.Equal("a", Names(items.GetOrdered(x => x.Name, 0)));
+        Assert.Equal("a", Names(items.GetFiltered(x => x.Rank == 1, 0)));
+        Assert.Equal("a", Names(items.GetFilteredAndOrdered(x => x.Rank == 1, x => x.Rank, 0)));
+        Assert.Equal("a", Names(items.GetFilteredAndOrderedDescendingly(x => x.Rank == 1, x => x.Rank, 0)));
+        Assert.Equal(["a"], items.GetFields(x => x.Name, 0));
+        Assert.Equal(["a"], items.GetFields(x => x.Name, query));
+        Assert.Equal(["a"], items.GetFieldsFiltered(x => x.Name, x => x.Rank == 1, 0));
+        Assert.Equal(["a"], items.GetFieldsFilteredAndOrdered(x => x.Name, x => x.Rank == 1, x => x.Rank, 0));
+        Assert.Equal(["a"], items.GetFieldsFilteredAndOrderedDescendingly(x => x.Name, x => x.Rank == 1, x => x.Rank, 0));
+        Assert.False(items.Exists(x => x.Name == "b"));
+        Assert.Equal(1, items.Count(x => x.Rank == 1));
+        Assert.Equal(1, items.Count(query));
+        Assert.Equal(1, await items.CountAsync(query));
         Assert.Equal("b,a", Names(items.GetAll(0)));
+
+        QueryItems queryItems = new(Accessor());
+        Assert.Null(new Items(Accessor()).Find(seeded[1].Id));
+        Assert.Null(queryItems.Find(seeded[1].Id));
+        Assert.Null(await queryItems.FindAsync(seeded[1].Id));
+        Assert.Null(queryItems.Find(x => x.Name == "b"));
+        Assert.Null(await queryItems.FindAsync(x => x.Name == "b"));
+        Assert.Null(await queryItems.FirstOrDefaultAsync(x => x.Name == "b"));
+        Assert.Null(queryItems.GetFields(x => x.Name, x => x.Name == "b"));
+        Assert.Equal("a", Names(queryItems.Get(query)));
+        Assert.Equal("a", Names(queryItems.GetFiltered(x => x.Rank == 1, 0)));
+        Assert.Equal("a", Names(queryItems.GetFilteredAndOrdered(x => x.Rank == 1, x => x.Rank, 0)));
+        Assert.Equal("a", Names(queryItems.GetFilteredAndOrderedDescendingly(x => x.Rank == 1, x => x.Rank, 0)));
+        Assert.Equal(["a"], queryItems.GetFields(x => x.Name, 0));
+        Assert.Equal(["a"], queryItems.GetFieldsFiltered(x => x.Name, x => x.Rank == 1, 0));
+        Assert.Equal(["a"], queryItems.GetFieldsFilteredAndOrdered(x => x.Name, x => x.Rank == 1, x => x.Rank, 0));
+        Assert.Equal(["a"], queryItems.GetFieldsFilteredAndOrderedDescendingly(x => x.Name, x => x.Rank == 1, x => x.Rank, 0));
+        Assert.False(queryItems.Exists(x => x.Name == "b"));
+        Assert.Equal(1, queryItems.Count(x => x.Rank == 1));
     }
 
     [Fact]
@@ -137,7 +175,7 @@ public class RepositoryTests : IDisposable
         items.UpdateRange([seeded[1], seeded[2]]);
         items.SaveChanges();
 
-        Assert.Equal("a2,b2,c2", Names(new Items(Accessor()).Get(0)));
+        Assert.Equal("c2,b2,a2", Names(new Items(Accessor()).Get(0)));
     }
 
     [Fact]
@@ -155,9 +193,9 @@ public class RepositoryTests : IDisposable
         deleter.Delete(seeded[3]);
         deleter.SaveChanges();
 
-        Item[] read = new Items(Accessor()).Get(0).ToArray();
+        Item[] read = new Items(Accessor()).GetAll(0).ToArray();
         Assert.All(read, x => Assert.True(x.IsDeleted));
-        Assert.Equal("a,b,c,d", Names(read));
+        Assert.Equal("d,c,b,a", Names(read));
     }
 
     [Fact]
@@ -173,7 +211,7 @@ public class RepositoryTests : IDisposable
         deleter.Remove(seeded[2]);
         deleter.SaveChanges();
 
-        Assert.Equal(0, new Items(Accessor()).Count(x => true));
+        Assert.Empty(new Items(Accessor()).GetAll(0));
     }
 
     [Fact]

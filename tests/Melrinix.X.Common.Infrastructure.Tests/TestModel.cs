@@ -66,4 +66,5 @@ public class QueryItems(IDataAccessor dataAccessor) : CRUDRepository<Item, int, 
     public override Task<IEnumerable<V>> GetFieldsFilteredAndOrderedDescendinglyAsync<V>(Expression<Func<Item, V>> selector, Expression<Func<Item, bool>> predicate, Expression<Func<Item, object>> orderBy, int offset, int limit = 25) => Task.FromResult(GetFieldsFilteredAndOrderedDescendingly(selector, predicate, orderBy, offset, limit));
     public override Task<bool> ExistsAsync(Expression<Func<Item, bool>> predicate) => Task.FromResult(Exists(predicate));
     public override Task<int> CountAsync(Expression<Func<Item, bool>> predicate) => Task.FromResult(Count(predicate));
+    public override Task<IEnumerable<Item>> GetAllAsync(int offset, int limit = 25) => Task.FromResult(GetAll(offset, limit));
 }

@@ -119,7 +119,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
             return DataAccessor.GetDataQuery<T, U>().OrderBy(x => x.CreatedAt).Select(selector).GetSkipped(offset, limit);
         }
 
-        public IEnumerable<T> GetFiltered(Expression<Func<T, bool>> predicate, int offset, int limit = 25)
+        public virtual IEnumerable<T> GetFiltered(Expression<Func<T, bool>> predicate, int offset, int limit = 25)
         {
             return DataAccessor.GetDataQuery<T, U>().OrderBy(x => x.CreatedAt).Where(predicate).GetSkipped(offset, limit);
         }

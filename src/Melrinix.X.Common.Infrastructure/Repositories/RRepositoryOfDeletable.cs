@@ -104,6 +104,182 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .AsEnumerable();
         }
 
+        public override T Find(Expression<Func<T, bool>> predicate)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .FirstOrDefault(predicate);
+        }
+
+        public override IEnumerable<T> Get<TQuery>(TQuery query)
+        {
+            IQueryable<T> queryable = DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted);
+            queryable = query.GetFiltered(queryable);
+            queryable = query.GetSorted(queryable);
+
+            return queryable
+                .GetSkipped(query.Offset, query.Limit);
+        }
+
+        public override V GetFields<V>(Expression<Func<T, V>> selector, Expression<Func<T, bool>> predicate)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .Where(predicate)
+                .Select(selector)
+                .FirstOrDefault();
+        }
+
+        public override IEnumerable<V> GetFields<V>(Expression<Func<T, V>> selector, int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderBy(x => x.CreatedAt)
+                .Select(selector)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<V> GetFields<V, TQuery>(Expression<Func<T, V>> selector, TQuery query)
+        {
+            IQueryable<T> queryable = DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted);
+            queryable = query.GetFiltered(queryable);
+            queryable = query.GetSorted(queryable);
+
+            return queryable
+                .Select(selector)
+                .GetSkipped(query.Offset, query.Limit);
+        }
+
+        public override IEnumerable<V> GetFieldsFiltered<V>(
+            Expression<Func<T, V>> selector,
+            Expression<Func<T, bool>> predicate,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderBy(x => x.CreatedAt)
+                .Where(predicate)
+                .Select(selector)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<V> GetFieldsFilteredAndOrdered<V>(
+            Expression<Func<T, V>> selector,
+            Expression<Func<T, bool>> predicate,
+            Expression<Func<T, object>> orderBy,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderBy(orderBy)
+                .Where(predicate)
+                .Select(selector)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<V> GetFieldsFilteredAndOrderedDescendingly<V>(
+            Expression<Func<T, V>> selector,
+            Expression<Func<T, bool>> predicate,
+            Expression<Func<T, object>> orderBy,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderByDescending(orderBy)
+                .Where(predicate)
+                .Select(selector)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<T> GetFiltered(
+            Expression<Func<T, bool>> predicate,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderBy(x => x.CreatedAt)
+                .Where(predicate)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<T> GetFilteredAndOrdered(
+            Expression<Func<T, bool>> predicate,
+            Expression<Func<T, object>> orderBy,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderBy(orderBy)
+                .Where(predicate)
+                .GetSkipped(offset, limit);
+        }
+
+        public override IEnumerable<T> GetFilteredAndOrderedDescendingly(
+            Expression<Func<T, bool>> predicate,
+            Expression<Func<T, object>> orderBy,
+            int offset, int limit = 25)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .OrderByDescending(orderBy)
+                .Where(predicate)
+                .GetSkipped(offset, limit);
+        }
+
+        public override bool Exists(Expression<Func<T, bool>> predicate)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .Any(predicate);
+        }
+
+        public override int Count(Expression<Func<T, bool>> predicate)
+        {
+            return DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted)
+                .Count(predicate);
+        }
+
+        public override int Count<TQuery>(TQuery query)
+        {
+            IQueryable<T> queryable = DataAccessor.GetDataQuery<T, U>()
+                .Where(x => !x.IsDeleted);
+            queryable = query.GetFiltered(queryable);
+
+            return queryable
+                .Count();
+        }
+
+        public override async Task<T> FindAsync(U id)
+        {
+            return await DataAccessor.GetDataQuery<T, U>()
+                .SingleOrDefaultAsync(x => !x.IsDeleted && x.Id.Equals(id))
+                .ConfigureAwait(false);
+        }
+
+        public override Task<T> FindAsync(Expression<Func<T, bool>> predicate)
+        {
+            return Task.FromResult(
+                Find(predicate)
+                );
+        }
+
+        public override Task<T> FirstOrDefaultAsync(Expression<Func<T, bool>> predicate)
+        {
+            return Task.FromResult(
+                FirstOrDefault(predicate)
+                );
+        }
+
+        public override Task<int> CountAsync<TQuery>(TQuery query)
+        {
+            return Task.FromResult(
+                Count(query)
+                );
+        }
+
         public virtual async Task<T> FindEvenIfDeletedAsync(U id)
         {
             return await DataAccessor.GetDataQuery<T, U>()

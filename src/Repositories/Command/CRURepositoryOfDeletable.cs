@@ -5,7 +5,7 @@ using Melrinix.X.Common.Infrastructure.Data;
 
 namespace Melrinix.X.Common.Infrastructure.Repositories;
 
-public abstract class CRURepositoryOfDeletable<T, U, Q> : CRRepository<T, U, Q>,
+public abstract class CRURepositoryOfDeletable<T, U, Q> : CRRepositoryOfDeletable<T, U, Q>,
     ICRURepository<T, U, Q>
     where T : class, IDeletableEntity<U>
     where Q : BaseQuery<T, U>

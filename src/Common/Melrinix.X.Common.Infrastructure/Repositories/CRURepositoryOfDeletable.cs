@@ -6,7 +6,7 @@ using Melrinix.X.Common.Infrastructure.Data;
 
 namespace Melrinix.X.Common.Infrastructure.Repositories;
 
-public abstract class CRURepositoryOfDeletable<T, U> : CRRepository<T, U>, ICRURepository<T, U>
+public abstract class CRURepositoryOfDeletable<T, U> : CRRepositoryOfDeletable<T, U>, ICRURepository<T, U>
         where T : class, IDeletableEntity<U>
 {
     #region Ctors
