@@ -301,33 +301,33 @@ public abstract partial class RRepository<TEntity, TEntityId> : IRRepository<TEn
 
         public virtual int Count<TQuery>(TQuery query) where TQuery : BaseQuery<TEntity, TEntityId>
         {
-                IQueryable<TEntity> quaryable = DataAccessor.GetDataQuery<TEntity, TEntityId>().AsQueryable();
-                quaryable = query.GetFiltered(quaryable);
+                IQueryable<TEntity> queryable = DataAccessor.GetDataQuery<TEntity, TEntityId>().AsQueryable();
+                queryable = query.GetFiltered(queryable);
 
-                return quaryable
+                return queryable
                         .Count();
         }
 
         public virtual Task<int> CountAsync<TQuery>(TQuery query) where TQuery : BaseQuery<TEntity, TEntityId>
         {
-                IQueryable<TEntity> quaryable = DataAccessor.GetDataQuery<TEntity, TEntityId>()
+                IQueryable<TEntity> queryable = DataAccessor.GetDataQuery<TEntity, TEntityId>()
                         .AsQueryable();
 
-                quaryable = query.GetFiltered(quaryable);
+                queryable = query.GetFiltered(queryable);
 
                 return Task.FromResult(
-                        quaryable
+                        queryable
                                 .Count()
                 );
         }
 
         public virtual IEnumerable<V> GetFields<V, TQuery>(Expression<Func<TEntity, V>> selector, TQuery query) where TQuery : BaseQuery<TEntity, TEntityId>
         {
-                IQueryable<TEntity> quaryable = DataAccessor.GetDataQuery<TEntity, TEntityId>().AsQueryable();
-                quaryable = query.GetFiltered(quaryable);
-                quaryable = query.GetSorted(quaryable);
+                IQueryable<TEntity> queryable = DataAccessor.GetDataQuery<TEntity, TEntityId>().AsQueryable();
+                queryable = query.GetFiltered(queryable);
+                queryable = query.GetSorted(queryable);
 
-                return quaryable
+                return queryable
                         .Select(selector)
                         .GetSkipped(query.Offset, query.Limit);
         }

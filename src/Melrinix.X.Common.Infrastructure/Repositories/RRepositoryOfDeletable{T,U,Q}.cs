@@ -121,13 +121,13 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
 
         public override IEnumerable<T> Get(Q query)
         {
-            IQueryable<T> q = DataAccessor
+            IQueryable<T> queryable = DataAccessor
                 .GetDataQuery<T, U>()
                 .Where(x => !x.IsDeleted);
-            q = query.GetFiltered(q);
-            q = GetSorted(q, query);
+            queryable = query.GetFiltered(queryable);
+            queryable = GetSorted(queryable, query);
 
-            return q.GetSkipped(query.Offset, query.Limit);
+            return queryable.GetSkipped(query.Offset, query.Limit);
         }
 
         public override V GetFields<V>(Expression<Func<T, V>> selector, Expression<Func<T, bool>> predicate)

@@ -77,11 +77,11 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
 
         public virtual IEnumerable<T> Get(Q query)
         {
-            IQueryable<T> q = DataAccessor.GetDataQuery<T, U>().AsQueryable();
-            q = query.GetFiltered(q);
-            q = GetSorted(q, query);
+            IQueryable<T> queryable = DataAccessor.GetDataQuery<T, U>().AsQueryable();
+            queryable = query.GetFiltered(queryable);
+            queryable = GetSorted(queryable, query);
 
-            return q.GetSkipped(query.Offset, query.Limit);
+            return queryable.GetSkipped(query.Offset, query.Limit);
         }
 
         protected virtual IQueryable<T> GetSorted(IQueryable<T> queryable, Q query)
