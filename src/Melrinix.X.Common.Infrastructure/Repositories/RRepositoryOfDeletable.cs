@@ -28,8 +28,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
         {
             return DataAccessor.GetDataQuery<T, U>()
                 .OrderByDescending(x => x.CreatedAt)
-                .GetSkipped(offset, limit)
-                .AsEnumerable();
+                .GetSkipped(offset, limit);
         }
 
         public override T Find(U id)
@@ -53,8 +52,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
             return DataAccessor.GetDataQuery<T, U>()
                 .Where(x => !x.IsDeleted)
                 .OrderByDescending(x => x.CreatedAt)
-                .GetSkipped(offset, limit)
-                .AsEnumerable();
+                .GetSkipped(offset, limit);
         }
 
         public override IEnumerable<T> GetOrdered(
@@ -65,8 +63,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
              .Where(x => !x.IsDeleted)
              .OrderBy(orderBy)
              .Skip(offset)
-             .Take(limit)
-             .AsEnumerable();
+             .Take(limit);
         }
         public override IEnumerable<T> GetOrderedDescendingly(
             Expression<Func<T, object>> orderBy,
@@ -75,8 +72,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
             return DataAccessor.GetDataQuery<T, U>()
                 .Where(x => !x.IsDeleted)
                 .OrderByDescending(orderBy)
-                .GetSkipped(offset, limit)
-                .AsEnumerable();
+                .GetSkipped(offset, limit);
         }
 
         public override IEnumerable<V> GetFieldsOrdered<V>(
@@ -88,8 +84,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .Where(x => !x.IsDeleted)
                 .OrderBy(orderBy)
                 .Select(selector)
-                .GetSkipped(offset, limit)
-                .AsEnumerable();
+                .GetSkipped(offset, limit);
         }
         public override IEnumerable<V> GetFieldsOrderedDescendingly<V>(
             Expression<Func<T, V>> selector,
@@ -100,8 +95,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .Where(x => !x.IsDeleted)
                 .OrderByDescending(orderBy)
                 .Select(selector)
-                .GetSkipped(offset, limit)
-                .AsEnumerable();
+                .GetSkipped(offset, limit);
         }
 
         public override T Find(Expression<Func<T, bool>> predicate)

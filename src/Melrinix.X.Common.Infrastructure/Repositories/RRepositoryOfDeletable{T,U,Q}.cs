@@ -34,8 +34,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .GetDataQuery<T, U>()
                 .OrderByDescending(x => x.CreatedAt)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override T Find(U id)
@@ -61,8 +60,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .Where(x => !x.IsDeleted)
                 .OrderByDescending(x => x.CreatedAt)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override IEnumerable<T> GetOrdered(Expression<Func<T, object>> orderBy, int offset, int limit = 25)
@@ -72,8 +70,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .Where(x => !x.IsDeleted)
                 .OrderBy(orderBy)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override IEnumerable<T> GetOrderedDescendingly(Expression<Func<T, object>> orderBy, int offset, int limit = 25)
@@ -83,8 +80,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .Where(x => !x.IsDeleted)
                 .OrderByDescending(orderBy)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override IEnumerable<V> GetFieldsOrdered<V>(Expression<Func<T, V>> selector, Expression<Func<T, object>> orderBy, int offset, int limit = 25)
@@ -95,8 +91,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .OrderBy(orderBy)
                 .Select(selector)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override IEnumerable<V> GetFieldsOrderedDescendingly<V>(Expression<Func<T, V>> selector, Expression<Func<T, object>> orderBy, int offset, int limit = 25)
@@ -107,8 +102,7 @@ namespace Melrinix.X.Common.Infrastructure.Repositories
                 .OrderByDescending(orderBy)
                 .Select(selector)
                 .Skip(offset)
-                .Take(limit)
-                .AsEnumerable();
+                .Take(limit);
         }
 
         public override T Find(Expression<Func<T, bool>> predicate)
