@@ -4,8 +4,7 @@ namespace Melrinix.X.Common.Infrastructure.Data;
 
 public interface IDataAccessor
 {
-    IDataQuery<T, U> GetDataQuery<T, U>
-    ()
+    IDataQuery<T, U> GetDataQuery<T, U>()
         where T : class, IEntity<U>;
 
     int SaveChanges();
